@@ -750,7 +750,7 @@ namespace DesktopManager
                 InteractiveWindow currentWindow = windowNode.DataSourceDesciptor.DataItem as InteractiveWindow;
                 // After a toggle, the window is raised only if it is now displayed.
                 currentWindow.Toggle();                
-                if (currentWindow.State == eWindowDisplayState.Displayed)
+                if (currentWindow.State == eWindowDisplayState.Shown)
                 {                    
                     currentWindow.BringUp();
                 }

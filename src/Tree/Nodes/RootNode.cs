@@ -1,19 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
-using DesktopManager.BL.Configuration;
-using DesktopManager.Configuration.RtlSupport;
-using DesktopManager.DataService.LocalStorage;
 using DesktopManager.Tree.Nodes.InterfaceImp;
 using DesktopManager.Tree.Nodes.Interfaces;
 using DesktopManager.Tree.Utilities;
 using DesktopManager.Tree.MenuTags;
 using System.Runtime.Serialization;
-using Language = DesktopManager.Configuration.RtlSupport.Language;
-using Message = DesktopManager.Configuration.RtlSupport.Message;
 using CategoryNode = DesktopManager.Tree.Nodes.CategoryNode;
-using ContextMenuItems = DesktopManager.BL.Configuration.ConstMessages;
-using ImageUtilities = DesktopManager.Tree.Utilities.ImageUtilities;
 using DesktopManager.Tree.Nodes.InterfaceImpl;
 
 namespace DesktopManager.Tree.Nodes

@@ -1,12 +1,8 @@
 using System;
 using DesktopManager.BL.Window;
-using DesktopManager.DataService.LocalStorage;
 using DesktopManager.Tree.DataItem.Interfaces;
 using DesktopManager.Tree.Nodes.Interfaces;
 using System.Windows.Forms;
-using Message = DesktopManager.Configuration.RtlSupport.Message;
-using Language = DesktopManager.Configuration.RtlSupport.Language;
-using ImageUtilities = DesktopManager.Tree.Utilities.ImageUtilities;
 
 namespace DesktopManager.Tree.Nodes
 {
