@@ -1,4 +1,5 @@
 using System;
+using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using DesktopManager.Tree.MenuTags;
@@ -163,9 +164,12 @@ namespace DesktopManager.Tests
             using (RunningManager manager = new RunningManager())
             {
                 Helpers.Call(manager.Form, "m_notifyicon_DoubleClick", null, EventArgs.Empty);
+                Helpers.WaitUntil(() => TestWindow.Run("xwininfo", "-name DesktopsPriview").Contains("IsViewable"));
                 TreeNode desktop = manager.PreviewTree(1).Nodes[0];
+                Point label = desktop.TreeView.PointToScreen(new Point(desktop.Bounds.X + 5, desktop.Bounds.Y + desktop.Bounds.Height / 2));
 
-                manager.DoubleClickInPreview(desktop);
+                TestWindow.Run("xdotool", "mousemove " + label.X + " " + label.Y + " click --repeat 2 --delay 80 1");
+                Helpers.WaitUntil(() => !window.IsMapped);
                 Assert.False(window.IsMapped);
                 Assert.True(desktop.IsExpanded);
                 Assert.False(manager.Desktop(1).IsShowWindows);
