@@ -22,6 +22,9 @@ namespace DesktopManager.Utilities
         /// </summary>
         public event EventHandler<KeyPressedEventArgs> KeyPressed;
 
+        /// <summary>
+        /// Creates the hidden window that receives the hotkeys.
+        /// </summary>
         public KeyboardHook()
         {
             m_Window = new HotKeyWindow(this);

@@ -229,6 +229,8 @@ BOOL SetForegroundWindow(HWND hWnd)
     return s_LastError == 0;
 }
 
+/* The process that made the window, by the X-Resource extension; X knows no threads, so the process
+ * id is returned for the thread's too. */
 unsigned GetWindowThreadProcessId(HWND hWnd, unsigned *processIdOut)
 {
     Display *d = display();
