@@ -144,6 +144,7 @@ namespace DesktopManager
 
             components.Add(m_menu);
             components.Add(m_notifyicon);
+            components.Add(m_ProcessListUpdateTimer);
             m_ApiProvider = WindowsApiProvider.Create();
             m_PreviewCategories = new List<CategoryNode>();
             WindowsListChanged += new EventHandler(DesktopManagerWithTree_WindowsListChanged);
@@ -511,12 +512,12 @@ namespace DesktopManager
                 if (m_PreviewCategories != null)
                 {
                     // Preview categories are clones, so they are matched by Name and not by
-                    // reference. Their show state is copied from the real category so the preview
-                    // colouring stays consistent.
-                    CategoryNode categopryNode = m_PreviewCategories.Where((CategoryNode prevCategory) => { return prevCategory.Name == currentActiveCategory.Name; }).SingleOrDefault();
-                    if (categopryNode != null)
+                    // reference. Their show state is copied from the real categories, the chosen
+                    // one and the others that the setter hid, so the preview colouring stays
+                    // consistent.
+                    foreach (CategoryNode categopryNode in m_PreviewCategories)
                     {
-                        categopryNode.IsShowWindows = currentActiveCategory.IsShowWindows;
+                        categopryNode.IsShowWindows = m_WindowsTreeManager.ColCategories.Where((CategoryNode category) => { return category.Name == categopryNode.Name; }).Single().IsShowWindows;
                     }
                 }
 

@@ -85,17 +85,16 @@ namespace DesktopManager.Tree
                     {
                         if (i_Category.Name != value.Name)
                         {
-                            // Flips every other category's flag rather than setting it to a fixed
-                            // value, so calling this twice undoes the first call.
-                            i_Category.IsShowWindows = !i_Category.IsShowWindows;
+                            // ToogleNodes flips the flag first, so every other category ends
+                            // hidden whatever its state was.
+                            i_Category.IsShowWindows = true;
                             i_Category.ToogleNodes();
                             i_Category.Collapse();
                         }
                     }
 
-                    // Leaves the flag unchanged; only ToogleNodes takes effect for the chosen
-                    // category.
-                    value.IsShowWindows = value.IsShowWindows;
+                    // The chosen category ends shown whatever its state was.
+                    value.IsShowWindows = false;
                     value.ToogleNodes();
                 }
             }
@@ -291,7 +290,13 @@ namespace DesktopManager.Tree
                     TreeNodeCollection currentNodeTest = nodeCollection.Nodes;
                     foreach (string currentPath in listOfNodes)
                     {
-                        // A missing segment gives null, and the next line then throws.
+                        // A segment that names no node, such as a part of a window title that holds
+                        // the separator, ends the walk at the last node found.
+                        if (!currentNodeTest.ContainsKey(currentPath.Trim()))
+                        {
+                            break;
+                        }
+
                         nodeCollection = currentNodeTest[currentPath.Trim()];
                         currentNodeTest = nodeCollection.Nodes;
                     }

@@ -43,8 +43,9 @@ namespace DesktopManager.Tests
         {
             using (RunningManager manager = new RunningManager())
             {
-                TestWindow window = new TestWindow("TrackedClock");
+                TestWindow window = new TestWindow("Tracked@Clock");
                 Helpers.WaitUntil(() => Helpers.Titles(manager.Desktop(1)).Contains(window.Title));
+                manager.Scan();
                 Assert.Contains(window.Title, Helpers.Titles(manager.Desktop(1)));
 
                 window.Dispose();
@@ -92,22 +93,27 @@ namespace DesktopManager.Tests
         }
 
         [Fact]
-        public void Hotkey_CtrlF2PressedOnTheDisplay_TogglesDesktop2sWindows()
+        public void Hotkey_CtrlF2PressedOnTheDisplay_ShowsDesktop2AndHidesTheOthers_CtrlF1GoesBack()
         {
+            using (TestWindow first = new TestWindow("HotkeyMail"))
             using (RunningManager manager = new RunningManager())
             {
                 manager.TrayItem(2, "Set Active").PerformClick();
-                using (TestWindow window = new TestWindow("HotkeyMail"))
+                using (TestWindow second = new TestWindow("HotkeyNotes"))
                 {
                     manager.Scan();
+                    Helpers.Call(manager.Form, "m_notifyicon_DoubleClick", null, EventArgs.Empty);
                     TestWindow.Run("xdotool", "key ctrl+F2");
-                    Helpers.WaitUntil(() => !window.IsMapped);
-                    Assert.False(window.IsMapped);
-                    Assert.False(manager.Desktop(2).IsShowWindows);
+                    Helpers.WaitUntil(() => !first.IsMapped);
+                    Assert.False(first.IsMapped);
+                    Assert.True(second.IsMapped);
+                    Assert.Equal(DesktopManagerWithTree.WindowStatesColoring.Hidden, manager.PreviewTree(1).Nodes[0].ForeColor);
 
-                    TestWindow.Run("xdotool", "key ctrl+F2");
-                    Helpers.WaitUntil(() => window.IsMapped);
-                    Assert.True(window.IsMapped);
+                    TestWindow.Run("xdotool", "key ctrl+F1");
+                    Helpers.WaitUntil(() => first.IsMapped);
+                    Assert.True(first.IsMapped);
+                    Assert.False(second.IsMapped);
+                    Assert.Equal(DesktopManagerWithTree.WindowStatesColoring.ActiveHidden, manager.PreviewTree(2).Nodes[0].ForeColor);
                 }
             }
         }

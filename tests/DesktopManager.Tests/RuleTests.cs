@@ -114,34 +114,6 @@ namespace DesktopManager.Tests
         }
 
         [Fact]
-        public void PrimaryCategory_TogglesTheChosenDesktop_AndPutsTheOthersBackToTheirOwnState()
-        {
-            using (TestWindow firstWindow = new TestWindow("PrimaryFirst"))
-            using (TestWindow secondWindow = new TestWindow("PrimarySecond"))
-            {
-                WindowsTreeManager manager = new WindowsTreeManager(new TreeView());
-                CategoryNode first = manager.AddCategory();
-                CategoryNode second = manager.AddCategory();
-                first.Nodes.Add(windowNode(firstWindow.Handle, firstWindow.Title, null));
-                second.Nodes.Add(windowNode(secondWindow.Handle, secondWindow.Title, null));
-                first.Name = "First";
-                second.Name = "Second";
-                manager.SetActiveCategory(first);
-                second.ToogleNodes();
-
-                manager.PrimaryCategory = first;
-                Assert.False(firstWindow.IsMapped);
-                Assert.False(secondWindow.IsMapped);
-
-                manager.PrimaryCategory = second;
-                Assert.False(firstWindow.IsMapped);
-                Assert.True(secondWindow.IsMapped);
-                Assert.False(first.IsShowWindows);
-                Assert.True(second.IsShowWindows);
-            }
-        }
-
-        [Fact]
         public void RootNode_ToogleNodesPutsAllWindowsInOneState_ReceiversMoveANodeAndKeepAFilePath()
         {
             using (TestWindow shown = new TestWindow("RootShown"))

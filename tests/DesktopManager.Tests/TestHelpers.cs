@@ -122,7 +122,6 @@ namespace DesktopManager.Tests
 
         public void Dispose()
         {
-            Helpers.Get<System.Windows.Forms.Timer>(Form, "m_ProcessListUpdateTimer").Stop();
             if (Form.FormDestopsPreview != null)
             {
                 Form.FormDestopsPreview.Close();

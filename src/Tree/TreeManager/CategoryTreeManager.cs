@@ -16,9 +16,8 @@ namespace DesktopManager.Tree.TreeManager
         /// </summary>
         public override TreeNode GetRootNode()
         {
-            // TreeView.TopNode is the first fully visible node, so the node returned here depends
-            // on how far the view is scrolled.
-            return this.TreeView.TopNode;
+            // The category is the view's first node, however far the view is scrolled.
+            return this.TreeView.Nodes[0];
         }
         /// <summary>
         /// this class cant add node on the root

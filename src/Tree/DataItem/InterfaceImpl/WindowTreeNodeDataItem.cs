@@ -58,14 +58,18 @@ namespace DesktopManager.Tree.DataItem.InterfaceImpl
                     {
                         m_Title = i_Window.Title;
                         m_Window = i_Window;
-                        // A window without an icon keeps any image and key from an earlier window,
-                        // so the node can show a stale icon.
+                        // A window without an icon clears the image and key of an earlier window.
                         if (i_Window.Icon != null)
                         {
                             m_Image = i_Window.Icon;
                             // The title doubles as the image list key, so two windows sharing a
                             // title share one key.
                             m_ImageKey = i_Window.Title;
+                        }
+                        else
+                        {
+                            m_Image = null;
+                            m_ImageKey = null;
                         }
                     }
                 }
