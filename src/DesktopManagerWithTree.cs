@@ -76,6 +76,7 @@ namespace DesktopManager
             if (disposing && (components != null))
             {
                 components.Dispose();
+                m_KeyboardHook.Dispose();
             }
             base.Dispose(disposing);
         }

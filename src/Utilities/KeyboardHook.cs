@@ -7,12 +7,15 @@ namespace DesktopManager.Utilities
     /// <summary>
     /// Registers system-wide hotkeys for a hidden window of its own and reports their presses.
     /// </summary>
-    public class KeyboardHook
+    public class KeyboardHook : IDisposable
     {
         private const int k_WmHotKey = 0x0312;
 
         [DllImport("user32.dll")]
         private static extern bool RegisterHotKey(IntPtr hWnd, int id, uint fsModifiers, uint vk);
+
+        [DllImport("user32.dll")]
+        private static extern bool UnregisterHotKey(IntPtr hWnd, int id);
 
         private HotKeyWindow m_Window;
         private int m_CurrentId;
@@ -41,6 +44,19 @@ namespace DesktopManager.Utilities
             {
                 throw new InvalidOperationException("Couldn't register the hot key " + i_Modifier + "+" + i_Key + ".");
             }
+        }
+
+        /// <summary>
+        /// Releases the registered hotkeys.
+        /// </summary>
+        public void Dispose()
+        {
+            for (int id = m_CurrentId; id > 0; id--)
+            {
+                UnregisterHotKey(m_Window.Handle, id);
+            }
+
+            m_CurrentId = 0;
         }
 
         private void onKeyPressed(IntPtr i_LParam)

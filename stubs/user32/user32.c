@@ -389,3 +389,27 @@ BOOL RegisterHotKey(HWND hWnd, int id, unsigned modifiers, unsigned vk)
     pthread_mutex_unlock(&s_Lock);
     return registered;
 }
+
+BOOL UnregisterHotKey(HWND hWnd, int id)
+{
+    int i, j, shared = 0;
+    pthread_mutex_lock(&s_Lock);
+    for (i = 0; i < s_HotKeyCount && (s_HotKeys[i].window != hWnd || s_HotKeys[i].id != id); i++);
+    if (i == s_HotKeyCount)
+    {
+        pthread_mutex_unlock(&s_Lock);
+        return 0;
+    }
+    /* The key stays grabbed while another registration holds it. */
+    for (j = 0; j < s_HotKeyCount; j++)
+        if (j != i && s_HotKeys[j].keyCode == s_HotKeys[i].keyCode && s_HotKeys[j].state == s_HotKeys[i].state) shared = 1;
+    if (!shared)
+    {
+        XUngrabKey(s_HotKeyDisplay, s_HotKeys[i].keyCode, s_HotKeys[i].state, DefaultRootWindow(s_HotKeyDisplay));
+        XSync(s_HotKeyDisplay, False);
+    }
+    memmove(&s_HotKeys[i], &s_HotKeys[i + 1], (s_HotKeyCount - i - 1) * sizeof(HotKey));
+    s_HotKeyCount--;
+    pthread_mutex_unlock(&s_Lock);
+    return 1;
+}
