@@ -81,15 +81,15 @@ namespace DesktopManager.Tree
                 // this setter never stores the value, SetActiveCategory does.
                 if (m_PrimaryCategory != null && value != null)
                 {
-                    foreach (CategoryNode i_Category in ColCategories)
+                    foreach (CategoryNode category in ColCategories)
                     {
-                        if (i_Category.Name != value.Name)
+                        if (category.Name != value.Name)
                         {
                             // ToogleNodes flips the flag first, so every other category ends
                             // hidden whatever its state was.
-                            i_Category.IsShowWindows = true;
-                            i_Category.ToogleNodes();
-                            i_Category.Collapse();
+                            category.IsShowWindows = true;
+                            category.ToogleNodes();
+                            category.Collapse();
                         }
                     }
 
@@ -105,13 +105,12 @@ namespace DesktopManager.Tree
             OnPrimaryCategoryChanged(i_Category);
         }
 
-        private void OnPrimaryCategoryChanged(CategoryNode value)
+        private void OnPrimaryCategoryChanged(CategoryNode i_Category)
         {
             if (EventPrimaryCategoryChanged != null)
             {
                 // Subscribers get the category name only, not the node.
-                TreeManager.PrimaryCategoryChangedEventAtgs mmm = new TreeManager.PrimaryCategoryChangedEventAtgs(value.Name);
-                EventPrimaryCategoryChanged(this,mmm);
+                EventPrimaryCategoryChanged(this, new TreeManager.PrimaryCategoryChangedEventAtgs(i_Category.Name));
             }
         }
 
