@@ -122,10 +122,10 @@ namespace DesktopManager.BL
             return iconHandle == IntPtr.Zero ? null : Icon.FromHandle(iconHandle);
         }
 
-        public string GetWindowClassName(IntPtr I_WindowHandle)
+        public string GetWindowClassName(IntPtr i_WindowHandle)
         {
             StringBuilder className = new StringBuilder(k_ClassNameLength);
-            GetClassName(I_WindowHandle, className, className.Capacity);
+            GetClassName(i_WindowHandle, className, className.Capacity);
             return className.ToString();
         }
 

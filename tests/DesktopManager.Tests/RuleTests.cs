@@ -158,7 +158,7 @@ namespace DesktopManager.Tests
 
             public string GetWindowTitle(IntPtr i_WindowHandle) { throw new NotSupportedException(); }
             public Icon GetWindowIcon(IntPtr i_WindowHandle) { throw new NotSupportedException(); }
-            public string GetWindowClassName(IntPtr I_WindowHandle) { throw new NotSupportedException(); }
+            public string GetWindowClassName(IntPtr i_WindowHandle) { throw new NotSupportedException(); }
             public bool IsWinVisible(IntPtr i_WindowHandle) { throw new NotSupportedException(); }
             public bool IsWindowAlive(IntPtr i_WindowHandle) { throw new NotSupportedException(); }
             public void HideWindow(IntPtr i_WindowHandle) { throw new NotSupportedException(); }

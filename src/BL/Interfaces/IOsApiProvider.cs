@@ -11,7 +11,7 @@ namespace DesktopManager.BL.Interfaces
     {
         string GetWindowTitle(IntPtr i_WindowHandle);
         Icon GetWindowIcon(IntPtr i_WindowHandle);
-        string GetWindowClassName(IntPtr I_WindowHandle);
+        string GetWindowClassName(IntPtr i_WindowHandle);
         bool IsWinVisible(IntPtr i_WindowHandle);
         /// <summary>
         /// A handle can close at any time, so check this before acting on a stored handle.

@@ -54,17 +54,17 @@ namespace DesktopManager.Tree.DataItem.InterfaceImpl
                 if (m_Window != value)
                 {
                     // если входящий тип подходит
-                    if(value is IWindow i_Window)
+                    if(value is IWindow window)
                     {
-                        m_Title = i_Window.Title;
-                        m_Window = i_Window;
+                        m_Title = window.Title;
+                        m_Window = window;
                         // A window without an icon clears the image and key of an earlier window.
-                        if (i_Window.Icon != null)
+                        if (window.Icon != null)
                         {
-                            m_Image = i_Window.Icon;
+                            m_Image = window.Icon;
                             // The title doubles as the image list key, so two windows sharing a
                             // title share one key.
-                            m_ImageKey = i_Window.Title;
+                            m_ImageKey = window.Title;
                         }
                         else
                         {
