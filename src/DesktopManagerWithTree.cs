@@ -65,7 +65,7 @@ namespace DesktopManager
         /// This width changes at run time, because opening the preview recomputes it from the
         /// screen width.
         /// </summary>
-        private int k_DesktopListWidth = 370;
+        private int m_DesktopListWidth = 370;
         private Dictionary<IntPtr, IWindow> m_PreviosWindowList = new Dictionary<IntPtr, IWindow>();
         
         /// <summary>
@@ -296,7 +296,7 @@ namespace DesktopManager
 
         private void setDestktopListSize(TreeView i_TreeView)
         {
-            i_TreeView.Width = k_DesktopListWidth;
+            i_TreeView.Width = m_DesktopListWidth;
             i_TreeView.Height = k_DesktopListHeigth;
         }
 
@@ -570,7 +570,7 @@ namespace DesktopManager
             // Each desktop column is one fraction of the first screen's working area. A 1920-pixel
             // width with four desktops gives 480-pixel columns. This also changes the width used
             // later by setDestktopListSize.
-            k_DesktopListWidth = Screen.AllScreens[0].WorkingArea.Width / m_WindowsTreeManager.ColCategories.Count;
+            m_DesktopListWidth = Screen.AllScreens[0].WorkingArea.Width / m_WindowsTreeManager.ColCategories.Count;
             foreach (CategoryNode category in m_WindowsTreeManager.ColCategories)
             {
                 CategoryNode newlyCreatedCategory = createDesktopPreviewForCategory(ref formHeight, ref formWidth, ref desktopIdx, 
@@ -629,8 +629,8 @@ namespace DesktopManager
             setDestktopListSize(newTreeView);
             FormDestopsPreview.Controls.Add(newTreeView);
             newTreeView.Location = destopLocationOnForm;
-            destopLocationOnForm.X += k_DesktopListWidth;
-            formWidth = formWidth + k_DesktopListWidth;
+            destopLocationOnForm.X += m_DesktopListWidth;
+            formWidth = formWidth + m_DesktopListWidth;
             // After every k_NumberOfDestopsInRow desktops the form grows by one row height. With
             // four desktops the result is one row: width 4 × column width, height 500.
             if (desktopIdx % k_NumberOfDestopsInRow == 0)
