@@ -266,10 +266,10 @@ namespace DesktopManager
                 {
                     // SingleOrDefault throws if two preview categories share a name. Desktop names
                     // are unique because setVirtualDesktop numbers them.
-                    CategoryNode categopryNode = m_PreviewCategories.Where((CategoryNode prevCategory) => { return prevCategory.Name == categoryNode.Name; }).SingleOrDefault();
-                    if (categopryNode != null)
+                    CategoryNode previewCategory = m_PreviewCategories.Where((CategoryNode prevCategory) => { return prevCategory.Name == categoryNode.Name; }).SingleOrDefault();
+                    if (previewCategory != null)
                     {
-                        categopryNode.IsShowWindows = categoryNode.IsShowWindows;
+                        previewCategory.IsShowWindows = categoryNode.IsShowWindows;
                     }
                 }
 
@@ -323,8 +323,7 @@ namespace DesktopManager
         {
             if (e.Modifier == Utilities.CustomModifierKeys.Control)
             {
-                Keys modifierKey = Keys.Control;
-                TryChangeActiveDesktop(( modifierKey | e.Key));
+                TryChangeActiveDesktop(Keys.Control | e.Key);
             }
         }
 
@@ -516,9 +515,9 @@ namespace DesktopManager
                     // reference. Their show state is copied from the real categories, the chosen
                     // one and the others that the setter hid, so the preview colouring stays
                     // consistent.
-                    foreach (CategoryNode categopryNode in m_PreviewCategories)
+                    foreach (CategoryNode previewCategory in m_PreviewCategories)
                     {
-                        categopryNode.IsShowWindows = m_WindowsTreeManager.ColCategories.Where((CategoryNode category) => { return category.Name == categopryNode.Name; }).Single().IsShowWindows;
+                        previewCategory.IsShowWindows = m_WindowsTreeManager.ColCategories.Where((CategoryNode category) => { return category.Name == previewCategory.Name; }).Single().IsShowWindows;
                     }
                 }
 
