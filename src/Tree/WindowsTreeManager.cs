@@ -141,7 +141,7 @@ namespace DesktopManager.Tree
         {
             // Throws if the view is null or has no nodes; the view's first node is taken as the
             // root.
-            return ((TreeNode)TreeView.Nodes[0]);
+            return TreeView.Nodes[0];
         }
 
         protected virtual void SetRootNode()
@@ -256,10 +256,9 @@ namespace DesktopManager.Tree
                     // Name is kept equal to Text so lookups by key in AddNodeByFullPath find the
                     // renamed node.
                     e.Node.Name = e.Label;
-                    TreeNode treeNode = e.Node as TreeNode;
                     // Children are told of the new path as though they had been dropped, since
                     // their full paths contain this label.
-                    m_DraggedItemPathUpdator.UpdateChildrenPath(treeNode);
+                    m_DraggedItemPathUpdator.UpdateChildrenPath(e.Node);
                 }
             }
             finally
@@ -276,7 +275,7 @@ namespace DesktopManager.Tree
             // was ignored.
             if (!m_IsBusy)
             {
-                TreeNode nodeCollection= GetRootNode();
+                TreeNode parentNode = GetRootNode();
                 if (!string.IsNullOrEmpty(i_Path))
                 {
                     List<string> listOfNodes = i_Path.Split(m_TreeView.PathSeparator.ToCharArray(), StringSplitOptions.RemoveEmptyEntries).ToList();
@@ -286,26 +285,26 @@ namespace DesktopManager.Tree
                     listOfNodes.Remove(listOfNodes[0]);
                     listOfNodes.Remove(listOfNodes[listOfNodes.Count - 1]);
 
-                    TreeNodeCollection currentNodeTest = nodeCollection.Nodes;
+                    TreeNodeCollection currentNodes = parentNode.Nodes;
                     foreach (string currentPath in listOfNodes)
                     {
                         // A segment that names no node, such as a part of a window title that holds
                         // the separator, ends the walk at the last node found.
-                        if (!currentNodeTest.ContainsKey(currentPath.Trim()))
+                        if (!currentNodes.ContainsKey(currentPath.Trim()))
                         {
                             break;
                         }
 
-                        nodeCollection = currentNodeTest[currentPath.Trim()];
-                        currentNodeTest = nodeCollection.Nodes;
+                        parentNode = currentNodes[currentPath.Trim()];
+                        currentNodes = parentNode.Nodes;
                     }
                 }
                 else if (PrimaryCategory != null)
                 {
-                    nodeCollection = PrimaryCategory;
+                    parentNode = PrimaryCategory;
                 }
 
-                nodeCollection.Nodes.Add(i_Node);
+                parentNode.Nodes.Add(i_Node);
                 OnTreeNodeAddedToTree(i_Node);
                 // Runs after the event, so handlers see the node before its image key is
                 // registered.
