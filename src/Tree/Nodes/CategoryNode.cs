@@ -62,9 +62,9 @@ namespace DesktopManager.Tree.Nodes
         private void remove()
         {
             // Children are copied to an array first, since Nodes changes while they are removed.
-            TreeNode[] nodesWindowByApp = Nodes.Cast<TreeNode>().ToArray();
+            TreeNode[] childNodes = Nodes.Cast<TreeNode>().ToArray();
             TreeNode parent = Parent;
-            foreach (TreeNode item in nodesWindowByApp)
+            foreach (TreeNode item in childNodes)
             {
                 item.Remove();
             }
@@ -72,7 +72,7 @@ namespace DesktopManager.Tree.Nodes
             // Parent is kept beforehand because Remove detaches this node; the children then move
             // up to that parent. A category with no parent throws here.
             Remove();
-            parent.Nodes.AddRange(nodesWindowByApp);
+            parent.Nodes.AddRange(childNodes);
             // Handlers get the parent that received the children as sender.
             OnCategoryDeleted(parent);
         }
